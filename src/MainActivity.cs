@@ -147,7 +147,7 @@ namespace TraceCargasX
                                else
                                {
                                    Toast toast = new Toast(this);
-                                   toast = Toast.MakeText(this, "Pedido " + pedidoId + "não foi encontrado.", ToastLength.Short);
+                                   toast = Toast.MakeText(this, "Pedido " + pedidoId + " não foi encontrado.", ToastLength.Short);
                                    toast.Show();
                                }
                            }
@@ -173,6 +173,10 @@ namespace TraceCargasX
                                ShowLoadingDialog(false, "Alterando status.");
                                 
                                StartActivity(typeof(ViagemActivity));
+                           }
+                           else
+                           {
+                               ShowLoadingDialog(false, "Buscando pedidos.");
                            }
                        })
                        .SetNegativeButton("Cancelar", (senderAlert, args) =>
