@@ -144,11 +144,7 @@ namespace Android.Content
         public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var value) ? (int)value : defaultValue;
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 }
 
 namespace Android.App
@@ -329,7 +325,7 @@ namespace Android.Support.V7.App
         {
             var button = positive ? Positive : Negative;
             Dismiss();
-            button?.Handler?.Invoke(this, new DialogClickEventArgs(positive ? -1 : -2));
+            button?.Handler?.Invoke(this, new DialogClickEventArgs());
         }
 
         public class Builder

@@ -145,9 +145,8 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(int position, long id) { Position = position; Id = id; }
+            public ItemClickEventArgs(int position) { Position = position; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -157,7 +156,7 @@ namespace Android.Widget
         public BaseAdapter Adapter { get; set; }
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public Java.Lang.Object GetItemAtPosition(int position) => Adapter.GetItem(position);
-        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position, Adapter.GetItemId(position)));
+        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
     }
 
     public abstract class BaseAdapter : Java.Lang.Object
