@@ -31,6 +31,7 @@ namespace Android.Emulation
         readonly List<Activity> activities = new();
         readonly Dictionary<Type, Service> services = new();
         readonly Dictionary<int, Notification> notifications = new();
+        readonly Dictionary<string, XElement> resourceFiles = new();
         int startId;
 
         internal readonly List<AlertDialog> Dialogs = new();
@@ -263,10 +264,12 @@ namespace Android.Emulation
         int Id(string kind, string name) =>
             (int)(resource.GetNestedType(kind)?.GetField(name) ?? throw new InvalidOperationException($"no {kind} resource {name}")).GetRawConstantValue();
 
+        // Each resource file is read from the app's assembly once.
         XElement Xml(string path)
         {
+            if (resourceFiles.TryGetValue(path, out var xml)) return xml;
             using var stream = app.GetManifestResourceStream(path) ?? throw new InvalidOperationException("no resource file " + path);
-            return XElement.Load(stream);
+            return resourceFiles[path] = XElement.Load(stream);
         }
 
         internal string GetString(int id) => Text("@string/" + Name("String", id));
