@@ -79,6 +79,7 @@ namespace TraceCargasX
 
                 StartService(stopServiceIntent);
 
+                var status = App.loggedMotorista.status;
                 App.loggedMotorista.status = App.STATUS_INDISPONIVEL;
                 var _result = await App.traceController.SaveMotoristaAsync();
                 var result = _result;
@@ -93,6 +94,10 @@ namespace TraceCargasX
                     toast.Show();
 
                     SwitchButtonStatus(true, false, false);
+                } else
+                {
+                    App.loggedMotorista.status = status;
+                    StartService(startServiceIntent);
                 }
 
                 ShowLoadingDialog(false, "Alterando status.");
@@ -213,7 +218,7 @@ namespace TraceCargasX
             {
                 try
                 {
-                    App.currentPedidos = JsonConvert.DeserializeObject<List<Pedido>>(Preferences.Get("currentPedidos", null));
+                    App.currentPedidos = JsonConvert.DeserializeObject<List<Pedido>>(Preferences.Get("currentPedidos", "[]"));
                     App.MINUTOS_COOLDOWN_TRANSITO = Preferences.Get("currentCooldown", App.MINUTOS_COOLDOWN_CURTA_DISTANCIA);
 
                     SwitchButtonStatus(true, true, true);

@@ -28,7 +28,7 @@ namespace TraceCargasX
             SetContentView(Resource.Layout.activity_viagem_layout);
             lvPedidos = FindViewById<ListView>(Resource.Id.lv_pedidos);
             // The adapter keeps this same list instance, so removals made when orders are closed
-            // affect what the list reads on its next redraw.
+            // affect what the list reads once it is notified of them.
             lvPedidos.Adapter = new Adapters.PedidoAdapter(this, App.currentPedidos);
             lvPedidos.ItemClick += LvPedidos_ItemClick;
 
@@ -125,6 +125,7 @@ namespace TraceCargasX
                             App.SavePedidosLocally();
                             RefreshTitle();
                         }
+                        ((Adapters.PedidoAdapter)lvPedidos.Adapter).NotifyDataSetChanged();
                         // When no orders remain, the trip ends through the same path as the back
                         // button, which then marks the driver as available.
                         if(App.currentPedidos.Count == 0)

@@ -7,7 +7,7 @@ namespace TraceCargasX.Adapters
 {
     /// <summary>
     /// Binds the list straight to the given list with no copy, so later changes to that list appear
-    /// when the view is redrawn.
+    /// once NotifyDataSetChanged is called.
     /// </summary>
     public class PedidoAdapter : BaseAdapter<Pedido>
     {

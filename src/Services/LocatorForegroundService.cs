@@ -78,11 +78,12 @@ namespace TraceCargasX.Services
         }
 
         /// <summary>
-        /// Runs forever by calling itself after each delay; each call saves the driver first, then
-        /// acts on its status. A status matching no case ends the loop.
+        /// Runs until the service is stopped by calling itself after each delay; each call saves the
+        /// driver first, then acts on its status. A status matching no case ends the loop.
         /// </summary>
         public async void ServiceEvents()
         {
+            if (!IsStarted) return;
             await App.traceController.SaveMotoristaAsync();
             switch (App.loggedMotorista.status)
             {
@@ -92,11 +93,11 @@ namespace TraceCargasX.Services
                     ServiceEvents();
                     break;
                 case "Indisponível":
-                    // This only builds a stop action and returns it; the service keeps running.
-                    StopService();
+                    // Sends the stop action's STOP_SERVICE back to this service.
+                    StopService().ActionIntent.Send();
                     break;
                 case "Em trânsito":
-                    foreach (Pedido p in App.currentPedidos)
+                    foreach (Pedido p in App.currentPedidos.ToArray())
                     {
                         await App.GetMotoristaLocation(p.id);
                     }

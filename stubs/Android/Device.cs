@@ -142,7 +142,7 @@ namespace Android.Emulation
                 case "notification":
                     var action = notifications.Values.LastOrDefault()?.Actions.FirstOrDefault();
                     if (action == null) return "no notification";
-                    action.Intent.Send();
+                    action.ActionIntent.Send();
                     return null;
                 case "gps":
                     if (!double.TryParse(Arg(1), NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
@@ -168,6 +168,8 @@ namespace Android.Emulation
         public string Screen()
         {
             var screen = new StringBuilder();
+            if (Top?.ContentView?.Tree(true).OfType<ListView>().Any(list => !list.Notified) == true)
+                Events.Add("app crashed: the content of the adapter has changed but ListView did not receive a notification");
             foreach (var e in Events) screen.Append("* ").AppendLine(e);
             Events.Clear();
             if (Top == null) return screen.AppendLine("== home screen").ToString();

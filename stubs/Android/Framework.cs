@@ -255,9 +255,9 @@ namespace Android.App
 
         public class Action : Java.Lang.Object
         {
-            public Action(int icon, string title, PendingIntent intent) { Title = title; Intent = intent; }
+            public Action(int icon, string title, PendingIntent intent) { Title = title; ActionIntent = intent; }
             internal string Title { get; }
-            internal PendingIntent Intent { get; }
+            public PendingIntent ActionIntent { get; }
 
             public class Builder : Java.Lang.Object
             {

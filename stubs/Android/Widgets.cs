@@ -152,8 +152,16 @@ namespace Android.Widget
 
     public class ListView : AdapterView
     {
+        BaseAdapter adapter;
+        int itemCount;
         public ListView(Context context) : base(context) { }
-        public BaseAdapter Adapter { get; set; }
+        public BaseAdapter Adapter
+        {
+            get => adapter;
+            set { adapter = value; itemCount = value.Count; value.Changed += () => itemCount = value.Count; }
+        }
+        // As on Android, the list can only be laid out when each change of its adapter's count was notified.
+        internal bool Notified => adapter == null || adapter.Count == itemCount;
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public Java.Lang.Object GetItemAtPosition(int position) => Adapter.GetItem(position);
         internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
@@ -161,6 +169,8 @@ namespace Android.Widget
 
     public abstract class BaseAdapter : Java.Lang.Object
     {
+        internal event System.Action Changed;
+        public void NotifyDataSetChanged() => Changed?.Invoke();
         public abstract int Count { get; }
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);

@@ -23,6 +23,7 @@ namespace TraceCargasX.Tests
         readonly WebApplication portal;
         readonly JsonObject stored;
         Device device;
+        Task sending = Task.CompletedTask;
 
         public JobTests()
         {
@@ -30,6 +31,7 @@ namespace TraceCargasX.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             portal = Portal.Build(new[] { "--urls", "http://127.0.0.1:0" }, out stored);
+            portal.Use(async (context, next) => { if (context.Request.Method == "POST") await sending; await next(); });
             portal.Start();
             Environment.SetEnvironmentVariable("TRACECARGAS_API_URL", portal.Urls.First() + "/api/");
         }
@@ -189,6 +191,7 @@ namespace TraceCargasX.Tests
             device.Do("type EditText 101");
             screen = device.Do("ok");
             Assert.Contains("== ViagemActivity: Pedidos: 102 \n", screen);
+            Assert.DoesNotContain("app crashed", screen);
             Assert.DoesNotContain("\"id\":101", Preferences.Get("currentPedidos", null));
 
             device.Do("menu action_encerrar");
@@ -219,6 +222,23 @@ namespace TraceCargasX.Tests
 
             Assert.Contains("== MainActivity", device.Do("notification"));
             Assert.Contains("== ViagemActivity: Pedidos: 103 \n", device.Do("tap btn_iniciar_viagem"));
+        }
+
+        [Fact]
+        public void ClosingAnOrder_WhileTheServiceIsSendingALocation_KeepsTheServiceRunning()
+        {
+            StartTrip("101,102");
+            var portalAnswers = new TaskCompletionSource();
+            sending = portalAnswers.Task;
+            device = Start();
+            device.Do("tap btn_login");
+            device.Do("tap btn_iniciar_viagem");
+            device.Do("menu action_encerrar");
+            device.Do("type EditText 101");
+            device.Do("ok");
+            portalAnswers.SetResult();
+            Assert.DoesNotContain("app crashed", device.Do("net on"));
+            Assert.Equal(2, Locations.Count);
         }
 
         [Fact]
