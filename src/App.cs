@@ -84,8 +84,7 @@ namespace TraceCargasX
 
         public static async Task GetMotoristaLocation(int pedidoId)
         {
-            var loc = await locator.GetLocAsync();
-            var mLoc = loc;
+            var mLoc = await locator.GetLocAsync();
 
             mLoc.idMotorista = loggedMotorista.id;
             mLoc.idPedido = pedidoId;
@@ -102,8 +101,7 @@ namespace TraceCargasX
             }
 
             var connectionProfile = Xamarin.Essentials.Connectivity.NetworkAccess;
-            var mlocs = await SQLiteDb.GetMotoristaLocationAsync();
-            var mlocsList = mlocs;
+            var mlocsList = await SQLiteDb.GetMotoristaLocationAsync();
 
             if (connectionProfile == Xamarin.Essentials.NetworkAccess.Internet)
             {

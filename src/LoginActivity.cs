@@ -50,8 +50,7 @@ namespace TraceCargasX
                 btnCadastroLogin.Enabled = false;
                 btnCadastroLogin.Background = GetDrawable(Resource.Drawable.rounded_button_unavailable);
 
-                var _motorista = await App.traceController.GetMotoristaAsync(edtEmail.Text);
-                var motorista = _motorista;
+                var motorista = await App.traceController.GetMotoristaAsync(edtEmail.Text);
 
                 if (motorista != null)
                 {

@@ -54,15 +54,13 @@ namespace TraceCargasX
                 ShowLoadingDialog(true, "Alterando status.");
 
                 App.loggedMotorista.status = App.STATUS_DISPONIVEL;
-                var _result = await App.traceController.SaveMotoristaAsync();
-                var result = _result;
+                var result = await App.traceController.SaveMotoristaAsync();
 
                 if (result)
                 {
                     StartService(startServiceIntent);
                     tvMensagem.Text = GetString(Resource.String.selecione1);
-                    Toast toast = new Toast(this);
-                    toast = Toast.MakeText(this, "Status alterado para disponível.", ToastLength.Short);
+                    Toast toast = Toast.MakeText(this, "Status alterado para disponível.", ToastLength.Short);
                     toast.Show();
                     SwitchButtonStatus(false, true, true);
                 } else
@@ -81,16 +79,14 @@ namespace TraceCargasX
 
                 var status = App.loggedMotorista.status;
                 App.loggedMotorista.status = App.STATUS_INDISPONIVEL;
-                var _result = await App.traceController.SaveMotoristaAsync();
-                var result = _result;
+                var result = await App.traceController.SaveMotoristaAsync();
 
                 if (result)
                 {
 
                     tvMensagem.Text = GetString(Resource.String.selecione2);
                     
-                    Toast toast = new Toast(this);
-                    toast = Toast.MakeText(this, "Status alterado para indisponível.", ToastLength.Short);
+                    Toast toast = Toast.MakeText(this, "Status alterado para indisponível.", ToastLength.Short);
                     toast.Show();
 
                     SwitchButtonStatus(true, false, false);
@@ -139,20 +135,17 @@ namespace TraceCargasX
 
                            foreach (var pedidoId in pedidosId)
                            {
-                               var _pedido = await App.traceController.GetPedidoAsync(pedidoId);
-                               var pedido = _pedido;
+                               var pedido = await App.traceController.GetPedidoAsync(pedidoId);
 
                                if (pedido != null)
                                {
                                    App.currentPedidos.Add(pedido);
-                                   Toast toast = new Toast(this);
-                                   toast = Toast.MakeText(this, "Pedido " + pedidoId + " encontrado.", ToastLength.Short);
+                                   Toast toast = Toast.MakeText(this, "Pedido " + pedidoId + " encontrado.", ToastLength.Short);
                                    toast.Show();
                                }
                                else
                                {
-                                   Toast toast = new Toast(this);
-                                   toast = Toast.MakeText(this, "Pedido " + pedidoId + " não foi encontrado.", ToastLength.Short);
+                                   Toast toast = Toast.MakeText(this, "Pedido " + pedidoId + " não foi encontrado.", ToastLength.Short);
                                    toast.Show();
                                }
                            }

@@ -20,15 +20,13 @@ namespace TraceCargasX.Services
         }
         public async Task<List<MotoristaLocation>> GetMotoristaLocationAsync()
         {
-            var motoristaLocationList = await db.Table<MotoristaLocation>().ToListAsync();
-            return motoristaLocationList;
+            return await db.Table<MotoristaLocation>().ToListAsync();
 
         }
         public async Task<int> SaveMotoristaLocationAsync(MotoristaLocation motoristaLocation)
         {
             System.Console.WriteLine("loc inserida");
-            var valor = await db.InsertAsync(motoristaLocation);
-            return valor;
+            return await db.InsertAsync(motoristaLocation);
         }
 
         /// <summary>
@@ -37,12 +35,11 @@ namespace TraceCargasX.Services
         /// </summary>
         public async Task<MotoristaLocation> GetLastMotoristaLocationInsertedAsync()
         {
-            var valor = await db.Table<MotoristaLocation>().OrderByDescending(u => u.id).FirstOrDefaultAsync();
-            return valor;
+            return await db.Table<MotoristaLocation>().OrderByDescending(u => u.id).FirstOrDefaultAsync();
         }
         public async Task DeleteMotoristaLocationAsync(MotoristaLocation motoristaLocation)
         {
-            var valor = await db.DeleteAsync(motoristaLocation);
+            await db.DeleteAsync(motoristaLocation);
         }
     }
 }
