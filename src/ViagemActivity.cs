@@ -159,7 +159,7 @@ namespace TraceCargasX
                 ShowLoadingDialog(true);
                 // The status is set before saving so the saved driver record carries the new
                 // status.
-                App.loggedMotorista.status = "Disponível";
+                App.loggedMotorista.status = App.STATUS_DISPONIVEL;
                 await App.traceController.SaveMotoristaAsync();
                 ShowLoadingDialog(false);
                 base.OnBackPressed();

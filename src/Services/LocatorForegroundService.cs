@@ -43,7 +43,7 @@ namespace TraceCargasX.Services
 
             // The IsStarted flag keeps a repeated start command from starting a second
             // ServiceEvents loop.
-            if (intent?.Action == "TraceCargas.action.START_SERVICE")
+            if (intent?.Action == App.ACTION_START_SERVICE)
             {
                 // Start the service
                 if (!IsStarted)
@@ -64,7 +64,7 @@ namespace TraceCargasX.Services
 
                 }
             }
-            else if (intent?.Action == "TraceCargas.action.STOP_SERVICE")
+            else if (intent?.Action == App.ACTION_STOP_SERVICE)
             {
                 System.Console.WriteLine("Parando serviço");
                 // Stop the service
@@ -87,16 +87,16 @@ namespace TraceCargasX.Services
             await App.traceController.SaveMotoristaAsync();
             switch (App.loggedMotorista.status)
             {
-                case "Disponível":
+                case App.STATUS_DISPONIVEL:
                     //A cada 30 minutos
-                    await System.Threading.Tasks.Task.Delay(1800000);
+                    await System.Threading.Tasks.Task.Delay(60000 * App.MINUTOS_COOLDOWN_DISPONIVEL);
                     ServiceEvents();
                     break;
-                case "Indisponível":
+                case App.STATUS_INDISPONIVEL:
                     // Sends the stop action's STOP_SERVICE back to this service.
                     StopService().ActionIntent.Send();
                     break;
-                case "Em trânsito":
+                case App.STATUS_TRANSITO:
                     foreach (Pedido p in App.currentPedidos.ToArray())
                     {
                         await App.GetMotoristaLocation(p.id);
@@ -120,7 +120,7 @@ namespace TraceCargasX.Services
         {
             Intent stopServiceIntent = new Intent(this, GetType());
 
-            stopServiceIntent.SetAction("TraceCargas.action.STOP_SERVICE");
+            stopServiceIntent.SetAction(App.ACTION_STOP_SERVICE);
 
             PendingIntent stopServicePendingIntent =
                 PendingIntent.GetService(this, 0, stopServiceIntent, 0);
