@@ -45,7 +45,7 @@ namespace TraceCargasX
         public const string ACTION_RESTART_TIMER = "TraceCargas.action.RESTART_TIMER";
         public const string ACTION_MAIN_ACTIVITY = "TraceCargas.action.MAIN_ACTIVITY";
 
-        public App(IntPtr handle, JniHandleOwnership transer) : base(handle, transer)
+        public App(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
