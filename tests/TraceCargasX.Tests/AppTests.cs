@@ -17,7 +17,7 @@ namespace TraceCargasX.Tests
     /// Each test drives the app on the stand-in device, as a user would, against a portal stand-in of its
     /// own started from the seed data, with the app's files in a folder of its own.
     /// </summary>
-    public sealed class JobTests : IDisposable
+    public sealed class AppTests : IDisposable
     {
         readonly string home = Directory.CreateTempSubdirectory("tracecargas").FullName;
         readonly WebApplication portal;
@@ -25,7 +25,7 @@ namespace TraceCargasX.Tests
         Device device;
         Task sending = Task.CompletedTask;
 
-        public JobTests()
+        public AppTests()
         {
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
